@@ -1,0 +1,17 @@
+using UnityEngine;
+
+/// <summary>
+/// Stores its own position on the player as the respawn point whenever the player enters this
+/// trigger.
+/// </summary>
+public class Checkpoint : MonoBehaviour
+{
+    private void OnTriggerEnter2D(Collider2D collision)
+    {
+        if (collision.CompareTag("Player"))
+        {
+            PlayerCollisions playercolli = collision.GetComponent<PlayerCollisions>();
+            playercolli.SetCheckpoint(this.transform.position);
+        }
+    }
+}
