@@ -1,7 +1,5 @@
-// Plays the engine's part: builds the level, runs its physics steps, sends the scripts their messages
-// and feeds the keys of its argument as input.
+// Plays the engine's part: builds the level, steps its physics and feeds keys as input.
 using System;
-using System.Collections.Generic;
 using System.Linq;
 using TMPro;
 using UnityEngine;
@@ -12,7 +10,6 @@ public static class Level
 {
     public const string DefaultKeys = "ddddddddddwdddddddddddddd";
     public static GameObject player, block, trap;
-    private static HashSet<(Collider2D, Collider2D)> touching;
 
     public static void Main(string[] args)
     {
@@ -26,19 +23,17 @@ public static class Level
         MonoBehaviour.invoked.Clear();
         MonoBehaviour.time = 0;
         Application.hasQuit = false;
-        touching = new();
 
         GameObject floor = Make("Floor", 6, -1, false);
         floor.layer = 3;
         floor.GetComponent<Collider2D>().size = new Vector2(40, 1);
 
         player = Make("Player", 0, 0, false);
-        player.AddComponent<Rigidbody2D>();
         player.AddComponent<Animator>();
         player.AddComponent<SpriteRenderer>();
         player.AddComponent<AudioSource>();
         Player movement = player.AddComponent<Player>();
-        movement.rb = player.GetComponent<Rigidbody2D>();
+        movement.rb = player.AddComponent<Rigidbody2D>();
         movement.groundLayer = new LayerMask(1 << 3);
         movement.GroundCheck = new GameObject("GroundCheck").transform;
         movement.JumpSound = Clip("jump");
@@ -73,14 +68,15 @@ public static class Level
     {
         foreach (char key in keys.TakeWhile(key => !Application.hasQuit))
         {
+            Player movement = player.GetComponent<Player>();
+            float x = key == 'd' ? 1 : key == 'a' ? -1 : 0;
             if (key == 'w')
             {
-                player.GetComponent<Player>().Jump(new InputAction.CallbackContext(true, null));
+                movement.Jump(new InputAction.CallbackContext(true, null));
             }
             else
             {
-                float x = key == 'd' ? 1 : key == 'a' ? -1 : 0;
-                player.GetComponent<Player>().Move(new InputAction.CallbackContext(false, new Vector2(x, 0)));
+                movement.Move(new InputAction.CallbackContext(false, new Vector2(x, 0)));
             }
             for (int i = 0; i < 5; i++)
             {
@@ -92,40 +88,31 @@ public static class Level
         }
     }
 
-    // One physics step of 0.02 s under a gravity of 20; the floor's top is at y = -0.5.
+    // 0.02 s under a gravity of 20; a solid 1 by 1 body stands on the floor at y = 0.
     public static void Step()
     {
         const float dt = 0.02f;
         Send("FixedUpdate");
         foreach (Rigidbody2D body in Object.FindObjectsOfType<Rigidbody2D>())
         {
-            Collider2D collider = body.GetComponent<Collider2D>();
+            Collider2D box = body.GetComponent<Collider2D>();
             Vector2 v = body.linearVelocity with { y = body.linearVelocity.y - 20 * dt };
-            Vector3 p = body.transform.position;
-            p = new Vector3(p.x + v.x * dt, p.y + v.y * dt, p.z);
-            if (!collider.isTrigger && p.y - collider.size.y / 2 <= -0.5f)
+            Vector3 was = body.transform.position;
+            Vector3 p = new Vector3(was.x + v.x * dt, was.y + v.y * dt, 0);
+            if (!box.isTrigger && p.y <= 0)
             {
-                p.y = -0.5f + collider.size.y / 2;
-                v.y = 0;
+                p.y = v.y = 0;
             }
             body.transform.position = p;
             body.linearVelocity = v;
+            foreach (Collider2D trigger in Object.FindObjectsOfType<Collider2D>().Where(c =>
+                c.enabled && c.isTrigger && c != box && c.Overlaps(p, box.size) && !c.Overlaps(was, box.size)))
+            {
+                trigger.gameObject.SendMessage("OnTriggerEnter2D", box);
+                box.gameObject.SendMessage("OnTriggerEnter2D", trigger);
+            }
         }
         FollowPlayer();
-
-        var now = new HashSet<(Collider2D, Collider2D)>(
-            from body in Object.FindObjectsOfType<Rigidbody2D>()
-            let collider = body.GetComponent<Collider2D>()
-            from trigger in Object.FindObjectsOfType<Collider2D>()
-            where trigger.enabled && trigger.isTrigger && trigger != collider
-                && trigger.Overlaps(body.transform.position, collider.size)
-            select (collider, trigger));
-        foreach (var (collider, trigger) in now.Except(touching))
-        {
-            trigger.gameObject.SendMessage("OnTriggerEnter2D", collider);
-            collider.gameObject.SendMessage("OnTriggerEnter2D", trigger);
-        }
-        touching = now;
         MonoBehaviour.Advance(dt);
     }
 

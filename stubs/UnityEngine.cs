@@ -1,6 +1,5 @@
-// A plain stand-in for the Unity engine, its Input System and TextMesh Pro: just the members that
-// src/ calls and the few that the host in example/ needs. The only physics is a box overlap test;
-// sound is a device, so each clip started writes "plays NAME".
+// A plain stand-in for Unity, its Input System and TextMesh Pro: only what src/ and the host in
+// example/ use. Its only physics is an overlap test; each sound started writes "plays NAME".
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -77,7 +76,7 @@ namespace UnityEngine
 
         public void SendMessage(string method, object value)
         {
-            foreach (MonoBehaviour script in components.OfType<MonoBehaviour>().ToList())
+            foreach (MonoBehaviour script in components.OfType<MonoBehaviour>())
             {
                 script.Call(method, value);
             }
@@ -99,13 +98,9 @@ namespace UnityEngine
         public Vector3 position;
     }
 
-    public class Behaviour : Component
+    public class MonoBehaviour : Component
     {
         public bool enabled = true;
-    }
-
-    public class MonoBehaviour : Behaviour
-    {
         // The clock that the host advances, and the calls that Invoke put off.
         public static float time;
         public static List<(float at, MonoBehaviour script, string method)> invoked = new();
@@ -123,13 +118,14 @@ namespace UnityEngine
         }
 
         public void Call(string method, params object[] args) =>
-            GetType().GetMethod(method, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic)?.Invoke(this, args);
+            GetType().GetMethod(method, BindingFlags.Instance | BindingFlags.NonPublic)?.Invoke(this, args);
     }
 
-    public class Collider2D : Behaviour
+    public class Collider2D : Component
     {
+        public bool enabled = true;
         public bool isTrigger;
-        public Vector2 size = new Vector2(1, 1);
+        public Vector2 size = new(1, 1);
 
         public bool Overlaps(Vector2 center, Vector2 box) =>
             Math.Abs(transform.position.x - center.x) * 2 < size.x + box.x
@@ -211,9 +207,9 @@ namespace UnityEngine.SceneManagement
 
     public static class SceneManager
     {
-        public static Scene GetActiveScene() => new Scene();
+        public static Scene GetActiveScene() => default;
 
-        public static void LoadScene(int sceneBuildIndex) => Console.WriteLine("loads scene " + sceneBuildIndex);
+        public static void LoadScene(int buildIndex) => Console.WriteLine("loads scene " + buildIndex);
     }
 }
 
