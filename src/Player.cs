@@ -82,6 +82,7 @@ public class Player : MonoBehaviour
                 // The run loop is stopped so the jump sound is not mixed with it; the loop
                 // restarts on the next grounded step with input.
                 audioSource.Stop();
+                isRunning = false;
 
                 audioSource.PlayOneShot(JumpSound,0.3f);
             }

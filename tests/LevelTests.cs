@@ -22,6 +22,8 @@ public class LevelTests
         Assert.True(Get<SpriteRenderer>().flipX);
         Level.Play("s");
         Assert.False(audio.isPlaying);
+        Level.Play("dwdddddddddd");
+        Assert.True(audio.isPlaying);
     }
 
     [Fact]
