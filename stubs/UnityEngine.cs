@@ -101,6 +101,7 @@ namespace UnityEngine
     public class MonoBehaviour : Component
     {
         public bool enabled = true;
+
         // The clock that the host advances, and the calls that Invoke put off.
         public static float time;
         public static List<(float at, MonoBehaviour script, string method)> invoked = new();
