@@ -43,6 +43,7 @@ public static class Level
         collisions.DeathSound = Clip("death");
         collisions.countApples = new TextMeshProUGUI { text = "0" };
         collisions.respawnPoint = new GameObject("Start").transform;
+        collisions.SetCheckpoint(Vector3.zero);
 
         Make("Apple", 2, 0);
         Make("Apple", 3, 0);

@@ -13,12 +13,16 @@ public class PlayerCollisions : MonoBehaviour
 
     private bool isDead = false;
 
-    private Vector3 currentCheckpoint;
+    private static Vector3 currentCheckpoint;
 
     private Player playerMovement;
     void Start()
     {
         playerMovement = GetComponent<Player>();
+        if (currentCheckpoint != Vector3.zero)
+        {
+            transform.position = currentCheckpoint;
+        }
     }
     void OnTriggerEnter2D(Collider2D collision)
     {
@@ -101,8 +105,7 @@ public class PlayerCollisions : MonoBehaviour
         GetComponent<Rigidbody2D>().linearVelocity = Vector2.zero;
         GetComponent<Collider2D>().isTrigger = false;
 
-        // Reloading the active scene resets traps, apples and this component, so the position and
-        // state set above may not survive the load.
+        // Reloading the active scene resets traps, apples and this component, not the checkpoint.
         UnityEngine.SceneManagement.SceneManager.LoadScene(
             UnityEngine.SceneManagement.SceneManager.GetActiveScene().buildIndex
         );
