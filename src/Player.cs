@@ -43,8 +43,8 @@ public class Player : MonoBehaviour
         if (jumpRequest && IsGrounded())
         {
             rb.linearVelocity = new Vector2(rb.linearVelocity.x, jumpingPower);
-            jumpRequest = false;
         }
+        jumpRequest = false;
         
         // The isRunning flag makes the loop start once per run; stopping when horizontal returns
         // to 0 also cuts any jump sound still playing.
