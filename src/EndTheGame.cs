@@ -20,8 +20,6 @@ public class EndTheGame: MonoBehaviour
     {
         Debug.Log("🎉 Le joueur a fini le niveau !");
 
-        Player player = FindObjectOfType<Player>();
-
         Application.Quit();
     }
 }
