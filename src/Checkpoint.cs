@@ -10,8 +10,8 @@ public class Checkpoint : MonoBehaviour
     {
         if (collision.CompareTag("Player"))
         {
-            PlayerCollisions playercolli = collision.GetComponent<PlayerCollisions>();
-            playercolli.SetCheckpoint(this.transform.position);
+            PlayerCollisions playerCollisions = collision.GetComponent<PlayerCollisions>();
+            playerCollisions.SetCheckpoint(this.transform.position);
         }
     }
 }
